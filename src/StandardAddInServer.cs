@@ -228,6 +228,34 @@ namespace IN_Screenshot2010Addin
 
         #region ApplicationAddInServer Members
 
+        public void Activate(ApplicationAddInSite addInSiteObject, bool firstTime)
+        {
+            // This method is called by Inventor when it loads the AddIn.
+            m_inventorApplication = addInSiteObject.Application;
+            Button.InventorApplication = m_inventorApplication;
+
+            // Command dialogs are owned by Inventor's main frame
+            Button.WindowsWrapperForForm = new WindowsWrapperForForm((IntPtr)m_inventorApplication.MainFrameHWND);
+
+            // No icon art ships, so the button is created without icons
+            m_screenshotButton = new ScreenshotButton("Screenshot", "IN_Screenshot2010Addin:ScreenshotCmd",
+                CommandTypesEnum.kQueryOnlyCmdType, AddInGuid(typeof(StandardAddInServer)),
+                "Screenshots of Active View can be saved as BMP/GIF/JPEG/PNG",
+                "Screenshots of Active View can be saved as BMP/GIF/JPEG/PNG",
+                ButtonDisplayEnum.kAlwaysDisplayText);
+
+            m_userInputEvents = m_inventorApplication.CommandManager.UserInputEvents;
+            m_userInputEvents.OnContextMenu += new UserInputEventsSink_OnContextMenuEventHandler(m_userInputEvents_OnContextMenu);
+
+            m_userInterfaceEvents = m_inventorApplication.UserInterfaceManager.UserInterfaceEvents;
+            m_userInterfaceEvents.OnResetCommandBars += new UserInterfaceEventsSink_OnResetCommandBarsEventHandler(m_userInterfaceEvents_OnResetCommandBars);
+
+            if (firstTime)
+            {
+                AddButtonToCommandBars();
+            }
+        }
+
         public void Deactivate()
         {
             // Release references.
