@@ -214,7 +214,7 @@ namespace IN_Screenshot2010Addin
                     viewsCbrWithIsometricViewControl = CommandBar.Controls["AppIsometricViewCmd"];
 
                     //Add the screenshot button to where the isometric view appears
-                    if ((viewsCbrWithIsometricViewControl != null))
+                    if (viewsCbrWithIsometricViewControl != null)
                     {
                         // add button to context munu
                         CommandBar.Controls.AddButton(m_screenshotButton.ButtonDefinition, viewsCbrWithIsometricViewControl.Index);
@@ -314,7 +314,7 @@ namespace IN_Screenshot2010Addin
                 settingsKey.SetValue("LoadOnStartUp", "1");
                 // Limits loading to Inventor builds whose version is greater than 13.
                 settingsKey.SetValue("SupportedSoftwareVersionGreaterThan", "13..");  // e.g. 13..
-                settingsKey.SetValue("Version", (int)0);
+                settingsKey.SetValue("Version", 0);
                 settingsKey.Close();
 
                 settingsKey = addInKey.CreateSubKey("Description");
@@ -354,7 +354,6 @@ namespace IN_Screenshot2010Addin
             try
             {
                 // Remove the Application Addin group, and all sub-keys.
-                classesKey = Registry.ClassesRoot;
                 // OpenSubKey returns null if the key is missing; the NullReferenceException that
                 // follows is caught, so unregistering twice is harmless.
                 keyReference = classesKey.OpenSubKey("CLSID\\" + AddInGuid(t), true);
@@ -395,7 +394,7 @@ namespace IN_Screenshot2010Addin
                 GuidAttribute guidAttribute = (GuidAttribute)attributes[0];
                 // GuidAttribute.Value has no braces, so they are added here to match the
                 // registry's CLSID key format, e.g. "{384f138a-...}".
-                id = "{" + guidAttribute.Value.ToString() + "}";
+                id = "{" + guidAttribute.Value + "}";
             }
             catch
             {
