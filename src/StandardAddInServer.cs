@@ -207,17 +207,17 @@ namespace IN_Screenshot2010Addin
                     // 1. add the button using AddButton() method; and have command bar respond to events
                     // 2. disable the commandBar and replace the display text & icon of existing comamnd on the commandbar & enable it programmatically
 
-                    // obtain the command bar for views on right-click in Graphics window
-                    CommandBarControl viewsCbrWithIsometricViewControl;
+                    // obtain the isometric view control of the right-click menu in Graphics window
+                    CommandBarControl isometricViewControl;
                     // The isometric view command marks the views group of the graphics-window
                     // menu; the screenshot button goes at its Index, which puts it in that spot.
-                    viewsCbrWithIsometricViewControl = CommandBar.Controls["AppIsometricViewCmd"];
+                    isometricViewControl = CommandBar.Controls["AppIsometricViewCmd"];
 
                     //Add the screenshot button to where the isometric view appears
-                    if (viewsCbrWithIsometricViewControl != null)
+                    if (isometricViewControl != null)
                     {
                         // add button to context munu
-                        CommandBar.Controls.AddButton(m_screenshotButton.ButtonDefinition, viewsCbrWithIsometricViewControl.Index);
+                        CommandBar.Controls.AddButton(m_screenshotButton.ButtonDefinition, isometricViewControl.Index);
                     }
                 }
             }
