@@ -92,9 +92,6 @@ namespace IN_Screenshot2010Addin
         // Maintain reference to the form so it doesn't have be created over and over again.
         private ScreenshotCmdDlg m_cmdDlg;
 
-        // To represent window of the application; used to show command dialog on the wrapper form
-        protected static WindowsWrapperForForm m_windowsWrapperForForm;
-
         public ScreenshotButton(string displayName, string internalName,
             CommandTypesEnum commandType, string clientId, string description,
             string tooltip, object standardIcon, object largeIcon,
